@@ -1,0 +1,29 @@
+using Dapper;
+
+namespace TalvoTro.Dominio.Interfaces.Repositorio;
+
+/// <summary>
+/// Generic data access for one database; TEntity must be a reference type.
+/// </summary>
+public interface IBdBolsasRepositorio<TEntity> where TEntity : class
+{
+    public Task ExecutarQuery(string sqlQuery);
+    public Task ExecutarQuery(string sqlQuery, DynamicParameters parameters);
+    public Task ExecutarStoredProcedure(string sqlQuery, DynamicParameters parameters);
+
+    /// <summary>
+    /// Overload without parameters; any values are part of the SQL text itself.
+    /// </summary>
+    public Task<IEnumerable<TEntity>> ObterTodosPorQuery(string sqlQuery);
+
+    public Task<TEntity> ObterPrimeiroPorQuery(string sqlQuery, DynamicParameters parametros);
+
+    public Task<IEnumerable<TEntity>> ObterTodosPorProcedure(string nomeProcedure, object parametros);
+
+    public Task<TEntity> ObterPrimeiroPorProcedure(string nomeProcedure, object parametros);
+
+    /// <summary>
+    /// Returns only whether the query found a row, not the row.
+    /// </summary>
+    public Task<bool> ExisteRegistro(string sqlQuery, DynamicParameters parametros);
+}
