@@ -48,8 +48,8 @@ namespace TalvoTro.Aplicacao.Servicos.Autenticacao
             LogHistoricoDados logHistoricoDados = new LogHistoricoDados
             {
                 IpUsuario = _iHttpContextAccessor.HttpContext.Connection.RemoteIpAddress?.ToString(),
-                Acao = EnumAcoes.Autenticar.ObterDescricaoEnum(),
-                Descricao = _iLogHistoricoDadosServico.ObterAcaoSistema(EnumAcoes.Autenticar, string.Format("O usuário {0} de código userNum {1} solicitou a geração de um novo token as {2}, cujo seu novo ID é o {3}", dadosAutenticacaoTokenDTO.Nome, dadosAutenticacaoTokenDTO.UserNum, MetodosGeral.FormatarDateTimeParaString(MetodosGeral.ObterDataHoraAtual()), dadosAutenticacaoTokenDTO.Id, _VariaveisAmbienteConfiguracaoDTO.Ambiente)),
+                Acao = EnumAcoes.SISTEMA.ObterDescricaoEnum(),
+                Descricao = _iLogHistoricoDadosServico.ObterAcaoSistema(EnumAcoes.SISTEMA, string.Format("O usuário {0} de código userNum {1} solicitou a geração de um novo token as {2}, cujo seu novo ID é o {3}", dadosAutenticacaoTokenDTO.Nome, dadosAutenticacaoTokenDTO.UserNum, MetodosGeral.FormatarDateTimeParaString(MetodosGeral.ObterDataHoraAtual()), dadosAutenticacaoTokenDTO.Id, _VariaveisAmbienteConfiguracaoDTO.Ambiente)),
                 ComponenteAfetado = "USERSTOKEN",
                 Parametros = System.Text.Json.JsonSerializer.Serialize(new { dadosAutenticacaoTokenDTO }, MetodosGeral.ObterConfiguracaoJson()),
                 DataCriacao = MetodosGeral.ObterDataHoraAtual()

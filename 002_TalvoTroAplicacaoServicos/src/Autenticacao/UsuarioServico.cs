@@ -144,7 +144,7 @@ namespace TalvoTro.Aplicacao.Servicos.Autenticacao
             }
             catch(Exception ex)
             {
-                RegistrarNotificacao(MetodosEnum.ObterDescricaoEnum(EnumHttpStatusCodigo.Erro500ErroInterno));
+                RegistrarNotificacao(MetodosEnum.ObterDescricaoEnum(EnumHttpStatusCodigo.CODIGO_500));
                 return null;
             }
         }

@@ -63,7 +63,7 @@ namespace TalvoTro.Aplicacao.Servicos.Graficos
 
                 if (!ehValidoCodigoIndexador)
                 {
-                    RegistrarNotificacao(MetodosEnum.ObterDescricaoEnum(EnumHttpStatusCodigo.PRE_CONDICAO_FALHOU));
+                    RegistrarNotificacao(MetodosEnum.ObterDescricaoEnum(EnumHttpStatusCodigo.CODIGO_412));
                 }
                 else
                 {
@@ -72,7 +72,7 @@ namespace TalvoTro.Aplicacao.Servicos.Graficos
             }
             else
             {
-                RegistrarNotificacao(MetodosEnum.ObterDescricaoEnum(EnumHttpStatusCodigo.PRE_CONDICAO_FALHOU));
+                RegistrarNotificacao(MetodosEnum.ObterDescricaoEnum(EnumHttpStatusCodigo.CODIGO_412));
             }
 
             return false;
@@ -110,7 +110,7 @@ namespace TalvoTro.Aplicacao.Servicos.Graficos
             }
             catch (Exception ex)
             {
-                RegistrarNotificacao(MetodosEnum.ObterDescricaoEnum(EnumHttpStatusCodigo.BAD_REQUEST));
+                RegistrarNotificacao(MetodosEnum.ObterDescricaoEnum(EnumHttpStatusCodigo.CODIGO_400));
                 await GravarLogErro(dadosGraficoIdLpRequisicao, "SP_EVLENOR_INTRADAY_v2");
                 return dadosGraficoIDRetornoDTO;
             }

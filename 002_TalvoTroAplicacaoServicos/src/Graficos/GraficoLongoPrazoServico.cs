@@ -43,7 +43,7 @@ namespace TalvoTro.Aplicacao.Servicos.Graficos
 
             if (dadosGraficoIdLpRequisicao.Indexacaotipo is null)
             {
-                RegistrarNotificacao(MetodosEnum.ObterDescricaoEnum(EnumHttpStatusCodigo.PRE_CONDICAO_FALHOU));
+                RegistrarNotificacao(MetodosEnum.ObterDescricaoEnum(EnumHttpStatusCodigo.CODIGO_412));
                 return false;
             }
             else if (dadosGraficoIdLpRequisicao.Indexacaotipo.Value.Equals(0) && MetodosGeral.CampoVazioOuNulo(dadosGraficoIdLpRequisicao.IndexadorCodigo))
@@ -56,7 +56,7 @@ namespace TalvoTro.Aplicacao.Servicos.Graficos
             }
 
             // Also reached for type 0 with a code supplied.
-            RegistrarNotificacao(MetodosEnum.ObterDescricaoEnum(EnumHttpStatusCodigo.PRE_CONDICAO_FALHOU));
+            RegistrarNotificacao(MetodosEnum.ObterDescricaoEnum(EnumHttpStatusCodigo.CODIGO_412));
             return false;
         }
 
@@ -86,7 +86,7 @@ namespace TalvoTro.Aplicacao.Servicos.Graficos
             }
             catch (Exception ex)
             {
-                RegistrarNotificacao(MetodosEnum.ObterDescricaoEnum(EnumHttpStatusCodigo.BAD_REQUEST));
+                RegistrarNotificacao(MetodosEnum.ObterDescricaoEnum(EnumHttpStatusCodigo.CODIGO_400));
                 await GravarLogErro(dadosGraficoIdLpRequisicao, "SP_EVLENOR_DIARIO_v2");
                 return dadosGraficoRetorno;
             }

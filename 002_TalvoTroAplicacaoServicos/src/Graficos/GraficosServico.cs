@@ -56,7 +56,7 @@ namespace TalvoTro.Aplicacao.Servicos.Graficos
             if (integradorValido)
                 return integradorValido;
 
-            RegistrarNotificacao(MetodosEnum.ObterDescricaoEnum(EnumHttpStatusCodigo.Erro403Proibido));
+            RegistrarNotificacao(MetodosEnum.ObterDescricaoEnum(EnumHttpStatusCodigo.CODIGO_403));
             return integradorValido;
         }
 
@@ -111,7 +111,7 @@ namespace TalvoTro.Aplicacao.Servicos.Graficos
             if (permissaoAtivoValido)
                 return permissaoAtivoValido;
 
-            RegistrarNotificacao(MetodosEnum.ObterDescricaoEnum(EnumHttpStatusCodigo.Erro403Proibido) ?? "");
+            RegistrarNotificacao(MetodosEnum.ObterDescricaoEnum(EnumHttpStatusCodigo.CODIGO_403) ?? "");
 
             return permissaoAtivoValido;
         }
@@ -144,8 +144,8 @@ namespace TalvoTro.Aplicacao.Servicos.Graficos
             var dadosLog = new LogHistoricoDados()
             {
                 IpUsuario = _iHttpContextAccessor.HttpContext.Connection.RemoteIpAddress?.ToString(),
-                Acao = MetodosEnum.ObterDescricaoEnum(EnumAcoes.ConsultaBancoDeDadosComSucesso),
-                Descricao = _iLogHistoricoDadosServico.ObterAcaoSistema(EnumAcoes.ConsultaBancoDeDadosComSucesso),
+                Acao = MetodosEnum.ObterDescricaoEnum(EnumAcoes.EXECUCAO_PROCEDURE_SUCESSO),
+                Descricao = _iLogHistoricoDadosServico.ObterAcaoSistema(EnumAcoes.EXECUCAO_PROCEDURE_SUCESSO),
                 ComponenteAfetado = nomeProcedure,
                 Parametros = JsonSerializer.Serialize(dadosGraficoIdLpRequisicao, MetodosGeral.ObterConfiguracaoJson()),
                 DataCriacao = MetodosGeral.ObterDataHoraAtual()
@@ -162,8 +162,8 @@ namespace TalvoTro.Aplicacao.Servicos.Graficos
             var dadosLog = new LogHistoricoDados()
             {
                 IpUsuario = _iHttpContextAccessor.HttpContext.Connection.RemoteIpAddress?.ToString(),
-                Acao = MetodosEnum.ObterDescricaoEnum(EnumAcoes.ConsultaBancoDeDadosFalhou),
-                Descricao = _iLogHistoricoDadosServico.ObterAcaoSistema(EnumAcoes.ConsultaBancoDeDadosFalhou),
+                Acao = MetodosEnum.ObterDescricaoEnum(EnumAcoes.EXECUCAO_PROCEDURE_ERRO),
+                Descricao = _iLogHistoricoDadosServico.ObterAcaoSistema(EnumAcoes.EXECUCAO_PROCEDURE_ERRO),
                 ComponenteAfetado = nomeProcedure,
                 Parametros = JsonSerializer.Serialize(dadosGraficoIdLpRequisicao, MetodosGeral.ObterConfiguracaoJson()),
                 DataCriacao = MetodosGeral.ObterDataHoraAtual()

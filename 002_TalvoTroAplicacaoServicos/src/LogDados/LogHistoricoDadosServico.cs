@@ -42,14 +42,14 @@ namespace TalvoTro.Aplicacao.Servicos.LogDados
         {
             Dictionary<EnumAcoes, string> acoes = new Dictionary<EnumAcoes, string>()
             {
-                { EnumAcoes.ACAOPERSONALIZADANAOIDENTIFICADA, mensagemPersonalizada },
-                { EnumAcoes.CRIARREGISTRONOBD, "Um registro foi criado no sistema" },
-                { EnumAcoes.EDITARREGISTRONOBD, "Um registro foi editado no sistema" },
-                { EnumAcoes.CONSULTARREGISTRONOBD, "Um registro foi consultado no sistema" },
-                { EnumAcoes.EXCLUIRREGISTRONOBD, "Um registro foi excluído de forma lógica no sistema" },
-                { EnumAcoes.EXCLUIRREGISTROFISICONOBD, "Um registro foi excluído de forma física no sistema" },
-                { EnumAcoes.PROCEDURESUCESSO, "A procedure foi executada pelo sistema com sucesso" },
-                { EnumAcoes.FALHAPROCEDURE, "Ocorreu um erro interno durante a execução da procedure" }
+                { EnumAcoes.SISTEMA, mensagemPersonalizada },
+                { EnumAcoes.CRIAR, "Um registro foi criado no sistema" },
+                { EnumAcoes.EDITAR, "Um registro foi editado no sistema" },
+                { EnumAcoes.PESQUISAR, "Um registro foi consultado no sistema" },
+                { EnumAcoes.EXCLUSAO_LOGICA, "Um registro foi excluído de forma lógica no sistema" },
+                { EnumAcoes.EXCLUSAO_FISICA, "Um registro foi excluído de forma física no sistema" },
+                { EnumAcoes.EXECUCAO_PROCEDURE_SUCESSO, "A procedure foi executada pelo sistema com sucesso" },
+                { EnumAcoes.EXECUCAO_PROCEDURE_ERRO, "Ocorreu um erro interno durante a execução da procedure" }
             };
 
             // An enum value missing from the map throws KeyNotFoundException instead of returning

@@ -27,7 +27,7 @@ namespace TalvoTro.Dominio.MetodosCompartilhados
         }
 
         // Verificar se um campo é vazio
-        public static bool CampoVazioOuNulo(string input)
+        public static bool CampoVazioOuNulo(this string input)
         {
             return string.IsNullOrWhiteSpace(input);
         }
@@ -39,21 +39,21 @@ namespace TalvoTro.Dominio.MetodosCompartilhados
         }
 
         // Obter a descrição do campo booleano
-        public static string ObterDescricaoCampoBooleano(bool? input)
+        public static string ObterDescricaoCampoBooleano(this bool? input)
         {
             // Null counts as false, so only true gives "SIM".
             return input is null ? "NÃO" : !input.Value ? "NÃO" : "SIM";
         }
         
         // Obter o valor para armazenar no campo booleano
-        public static bool ObterValorCampoBooleano(string input)
+        public static bool ObterValorCampoBooleano(this string input)
         {
             // Any non-blank text counts as true, including "false" or "0".
             return CampoPreenchido(input);
         }
         
         // Obter o valor para armazenar no campo data
-        public static DateTime ObterValorCampoDataHora(string input)
+        public static DateTime ObterValorCampoDataHora(this string input)
         {
             // Verificar se as condições são para o campo preenchido
             if (DateTime.TryParse(input, out DateTime result))
@@ -77,7 +77,7 @@ namespace TalvoTro.Dominio.MetodosCompartilhados
         }
         
         // Obter o valor para armazenar no integer
-        public static int? ObterValorCampoInteiro(string input)
+        public static int? ObterValorCampoInteiro(this string input)
         {
             // Verificar se as condições são para o campo preenchido
             if (int.TryParse(input, out int result))
@@ -163,7 +163,7 @@ namespace TalvoTro.Dominio.MetodosCompartilhados
         }
 
         // Substituir texto
-        public static string SubstituirString(string texto, string textoParaTrocar, string textoNovo)
+        public static string SubstituirString(this string texto, string textoParaTrocar, string textoNovo)
         {
             // The second argument is a regex pattern, so characters like "." or "(" act as pattern
             // syntax, not literals.

@@ -46,7 +46,7 @@ namespace TalvoTro.Dominio.MetodosCompartilhados
         }
 
         // Método para descriptografar um token criptografado em AES
-        public static string DescriptografarToken(string tokenCriptografado, string chave)
+        public static string DescriptografarToken(this string tokenCriptografado, string chave)
         {
             // Converte a chave para array de bytes
             byte[] chaveBytes = Encoding.UTF8.GetBytes(chave);

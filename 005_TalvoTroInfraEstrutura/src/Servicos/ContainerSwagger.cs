@@ -138,8 +138,8 @@ public static class ContainerSwagger
 
                         if (context.Request.Headers.TryGetValue("Authorization", out StringValues authorization))
                         {
-                            DadosContextoRespostaDTO dadosContextoResposta_401 = new(false, EnumHttpStatusCodigo.Unauthorized);
-                            DadosContextoRespostaDTO dadosContextoResposta_511 = new(false, EnumHttpStatusCodigo.NetworkAuthenticationRequired);
+                            DadosContextoRespostaDTO dadosContextoResposta_401 = new(false, EnumHttpStatusCodigo.CODIGO_401);
+                            DadosContextoRespostaDTO dadosContextoResposta_511 = new(false, EnumHttpStatusCodigo.CODIGO_511);
 
                             VariaveisAmbienteConfiguracaoDTO _variaveisAmbienteConfiguracaoDTO = context.HttpContext.RequestServices.GetRequiredService<VariaveisAmbienteConfiguracaoDTO>();
                             ITokenServico _tokenServico = context.HttpContext.RequestServices.GetRequiredService<ITokenServico>();
@@ -190,14 +190,14 @@ public static class ContainerSwagger
                         // handlers are built once at startup.
                         ILogHistoricoDadosServico _logHistoricoDadosServico = context.HttpContext.RequestServices.GetRequiredService<ILogHistoricoDadosServico>();
 
-                        DadosContextoRespostaDTO dadosContextoResposta_401 = new(false, EnumHttpStatusCodigo.Unauthorized);
-                        DadosContextoRespostaDTO dadosContextoResposta_511 = new(false, EnumHttpStatusCodigo.NetworkAuthenticationRequired);
+                        DadosContextoRespostaDTO dadosContextoResposta_401 = new(false, EnumHttpStatusCodigo.CODIGO_401);
+                        DadosContextoRespostaDTO dadosContextoResposta_511 = new(false, EnumHttpStatusCodigo.CODIGO_511);
 
                         LogHistoricoDados LogHistoricoDados = new()
                         {
                             IpUsuario = context.HttpContext.Connection.RemoteIpAddress?.ToString(),
-                            Acao = EnumAcoes.Nenhum.ObterDescricaoEnum(),
-                            Descricao = _logHistoricoDadosServico.ObterAcaoSistema(EnumAcoes.Nenhum, "O token fornecido para validação está incorreto ou expirado"),
+                            Acao = EnumAcoes.SISTEMA.ObterDescricaoEnum(),
+                            Descricao = _logHistoricoDadosServico.ObterAcaoSistema(EnumAcoes.SISTEMA, "O token fornecido para validação está incorreto ou expirado"),
                             ComponenteAfetado = "USERSTOKEN",
                             Parametros = JsonSerializer.Serialize(new { ExceçãoOcorrida = 0 }, MetodosGeral.ObterConfiguracaoJson()),
                             DataCriacao = MetodosGeral.ObterDataHoraAtual()

@@ -22,8 +22,8 @@ namespace TalvoTro.Controllers {
 
         protected bool OperacaoValida() => !_iNotificacaoServico.TemNotificacao();
 
-        protected IActionResult CustomResponse(EnumHttpStatusCodigo enumHttpStatusCodigo = EnumHttpStatusCodigo.Ok, object result = null, string mensagemResposta = "") {
-            if (OperacaoValida() && enumHttpStatusCodigo.Equals(EnumHttpStatusCodigo.Ok)) {
+        protected IActionResult CustomResponse(EnumHttpStatusCodigo enumHttpStatusCodigo = EnumHttpStatusCodigo.CODIGO_200, object result = null, string mensagemResposta = "") {
+            if (OperacaoValida() && enumHttpStatusCodigo.Equals(EnumHttpStatusCodigo.CODIGO_200)) {
                 return StatusCode((int)enumHttpStatusCodigo, new {
                     sucesso = true,
                     data = result,

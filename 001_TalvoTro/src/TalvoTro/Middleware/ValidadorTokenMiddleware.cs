@@ -26,9 +26,9 @@ namespace TalvoTro.Middleware {
             }
 
             if (context.Request.Headers.TryGetValue("Authorization", out var authHeader)) {
-                var dadosContextoResposta_401 = new DadosContextoRespostaDTO(false, EnumHttpStatusCodigo.Unauthorized);
-                var dadosContextoResposta_403 = new DadosContextoRespostaDTO(false, EnumHttpStatusCodigo.Forbidden);
-                var dadosContextoResposta_500 = new DadosContextoRespostaDTO(false, EnumHttpStatusCodigo.InternalServerError);
+                var dadosContextoResposta_401 = new DadosContextoRespostaDTO(false, EnumHttpStatusCodigo.CODIGO_401);
+                var dadosContextoResposta_403 = new DadosContextoRespostaDTO(false, EnumHttpStatusCodigo.CODIGO_403);
+                var dadosContextoResposta_500 = new DadosContextoRespostaDTO(false, EnumHttpStatusCodigo.CODIGO_500);
 
                 var token = MetodosGeral.SubstituirString(authHeader.ToString(), "Bearer ", "");
                 var variaveisAmbienteConfiguracaoDTO = context.RequestServices.GetRequiredService<VariaveisAmbienteConfiguracaoDTO>();
@@ -93,8 +93,8 @@ namespace TalvoTro.Middleware {
             // Grava log
             var logHistoricoDados = new LogHistoricoDados {
                 IpUsuario = context.Connection.RemoteIpAddress?.ToString(),
-                Acao = EnumAcoes.ValidacaoToken.ObterDescricaoEnum(),
-                Descricao = iLogHistoricoDadosServico.ObterAcaoSistema(EnumAcoes.ValidacaoToken, "O token fornecido para validação está incorreto ou expirado"),
+                Acao = EnumAcoes.SISTEMA.ObterDescricaoEnum(),
+                Descricao = iLogHistoricoDadosServico.ObterAcaoSistema(EnumAcoes.SISTEMA, "O token fornecido para validação está incorreto ou expirado"),
                 ComponenteAfetado = "USERSTOKEN",
                 Parametros = JsonSerializer.Serialize(new { userNum = userNum.GetValueOrDefault() }, MetodosGeral.ObterConfiguracaoJson()),
                 DataCriacao = MetodosGeral.ObterDataHoraAtual()
@@ -111,8 +111,8 @@ namespace TalvoTro.Middleware {
             // Grava log
             var logHistoricoDados = new LogHistoricoDados {
                 IpUsuario = context.Connection.RemoteIpAddress?.ToString(),
-                Acao = EnumAcoes.ValidacaoToken.ObterDescricaoEnum(),
-                Descricao = iLogHistoricoDadosServico.ObterAcaoSistema(EnumAcoes.ValidacaoToken, "O token fornecido foi validado com sucesso"),
+                Acao = EnumAcoes.SISTEMA.ObterDescricaoEnum(),
+                Descricao = iLogHistoricoDadosServico.ObterAcaoSistema(EnumAcoes.SISTEMA, "O token fornecido foi validado com sucesso"),
                 ComponenteAfetado = "USERSTOKEN",
                 Parametros = JsonSerializer.Serialize(new { userNum = userNum.GetValueOrDefault() }, MetodosGeral.ObterConfiguracaoJson()),
                 DataCriacao = MetodosGeral.ObterDataHoraAtual()

@@ -25,7 +25,7 @@ public record DadosGraficoIDRetornoDTO
         {
             // Setting Data is the only way to fill DataFormatada, so the two always stay in step.
             _data = value;
-            DataFormatada = FormatarDateTimeParaString(_data);
+            DataFormatada = _data.FormatarDateTimeParaString();
         }
     }
     private DateTime _data;

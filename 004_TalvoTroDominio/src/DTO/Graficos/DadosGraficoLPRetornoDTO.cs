@@ -25,7 +25,7 @@ public record DadosGraficoLPRetornoDTO
         {
             // DataFormatada is recomputed on each assignment and has no public setter.
             _data = value;
-            DataFormatada = FormatarDateTimeParaString(_data);
+            DataFormatada = _data.FormatarDateTimeParaString();
         }
     }
     private DateTime _data;

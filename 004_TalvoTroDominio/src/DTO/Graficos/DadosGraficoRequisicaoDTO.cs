@@ -18,7 +18,7 @@ public record DadosGraficoRequisicaoDTO
     {
         get => _integrador;
         // Empty input is stored as an empty string, which Required then rejects as missing.
-        set => _integrador = CampoPreenchido(value) ? AplicarComandoTrim(value): string.Empty;
+        set => _integrador = CampoPreenchido(value) ? value.AplicarComandoTrim(): string.Empty;
     }
     private string _integrador;
 
@@ -33,7 +33,7 @@ public record DadosGraficoRequisicaoDTO
     {
         get => _tipo;
         // Stored upper-cased so later comparisons with "ID" and "LP" match input such as "id".
-        set => _tipo = CampoPreenchido(value) ? AplicarComandoTrim(value)?.ToUpper() : string.Empty;
+        set => _tipo = CampoPreenchido(value) ? value.AplicarComandoTrim()?.ToUpper() : string.Empty;
     }
     private string _tipo;
 
@@ -46,7 +46,7 @@ public record DadosGraficoRequisicaoDTO
     public string Codigo
     {
         get => _codigo;
-        set => _codigo = CampoPreenchido(value) ? AplicarComandoTrim(value) : string.Empty;
+        set => _codigo = CampoPreenchido(value) ? value.AplicarComandoTrim() : string.Empty;
     }
     private string _codigo;
 
@@ -64,7 +64,7 @@ public record DadosGraficoRequisicaoDTO
         {
             if (CampoPreenchido(value))
             {
-                var campoValidado = AplicarComandoTrim(value);
+                var campoValidado = value.AplicarComandoTrim();
 
                 // Numeric periods are rewritten in canonical form, so " 05 " becomes "5"; other
                 // text such as "d" becomes "D".
@@ -90,7 +90,7 @@ public record DadosGraficoRequisicaoDTO
     public string Provento
     {
         get => _provento;
-        set => _provento = CampoPreenchido(value) ? AplicarComandoTrim(value).ToUpper() : string.Empty;
+        set => _provento = CampoPreenchido(value) ? value.AplicarComandoTrim().ToUpper() : string.Empty;
     }
     private string _provento;
 
@@ -143,7 +143,7 @@ public record DadosGraficoRequisicaoDTO
     {
         get => _indexadorCodigo;
         // An absent indexer code is stored as an empty string, not null.
-        set => _indexadorCodigo = CampoPreenchido(value) ? AplicarComandoTrim(value).ToUpper() : string.Empty;
+        set => _indexadorCodigo = CampoPreenchido(value) ? value.AplicarComandoTrim().ToUpper() : string.Empty;
     }
     private string? _indexadorCodigo;
 

@@ -76,7 +76,7 @@ namespace TalvoTro.Dominio.DTO.VariaveisAmbiente
     public static class VariaveisAmbienteConfiguracaoExtensao
     {
         // Obter as variáveis de ambiente com os valores configurados para a aplicação
-        public static Dictionary<string, string> ObterVariaveisAmbiente(IConfiguration configuration)
+        public static Dictionary<string, string> ObterVariaveisAmbiente(this IConfiguration configuration)
         {
             // Keys are the environment variable names read from configuration, so two settings
             // pointing to the same name throw on duplicate key, and a missing setting gives a null
@@ -157,7 +157,7 @@ namespace TalvoTro.Dominio.DTO.VariaveisAmbiente
         }
 
         // Converter a variável de ambiente string e converter para Array de string
-        public static string[]? ObterVarAmbienteParaArrString<TSource>(IConfiguration configuration, string? varName)
+        public static string[]? ObterVarAmbienteParaArrString<TSource>(this IConfiguration configuration, string? varName)
         {
             // Obter o valor da variável de ambiente
             string? varValue = Environment.GetEnvironmentVariable(configuration[varName]) ?? string.Empty;

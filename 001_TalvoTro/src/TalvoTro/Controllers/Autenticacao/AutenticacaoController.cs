@@ -47,29 +47,29 @@ namespace TalvoTro.Controllers.Autenticacao {
                         // Gera o token de autenticação e retorna
                         var dadosAutenticacaoRespostaDTO = await _iTokenServico.GerarTokenAutenticacao(dadosUsuarioParaToken);
                         if (OperacaoValida()) {
-                            return CustomResponse(EnumHttpStatusCodigo.Ok, dadosAutenticacaoRespostaDTO, "Token de autenticação gerado com sucesso");
+                            return CustomResponse(EnumHttpStatusCodigo.CODIGO_200, dadosAutenticacaoRespostaDTO, "Token de autenticação gerado com sucesso");
                         }
                         else {
-                            return CustomResponse(EnumHttpStatusCodigo.BadRequest);
+                            return CustomResponse(EnumHttpStatusCodigo.CODIGO_400);
                         }
                     }
 
                     // Retorna erro
-                    return CustomResponse(EnumHttpStatusCodigo.BadRequest);
+                    return CustomResponse(EnumHttpStatusCodigo.CODIGO_400);
                 }
                 else {
-                    return CustomResponse(EnumHttpStatusCodigo.PreconditionFailed);
+                    return CustomResponse(EnumHttpStatusCodigo.CODIGO_412);
                 }
             }
             catch {
                 if (dadosRequisicaoValido) {
-                    return CustomResponse(EnumHttpStatusCodigo.BadRequest);
+                    return CustomResponse(EnumHttpStatusCodigo.CODIGO_400);
                 }
 
                 RegistrarNotificacao("Autenticação de usuário inválidado");
             }
 
-            return CustomResponse(EnumHttpStatusCodigo.InternalServerError);
+            return CustomResponse(EnumHttpStatusCodigo.CODIGO_500);
         }
     }
 }

@@ -31,24 +31,24 @@ namespace TalvoTro.Controllers.Grafico {
         [ProducesResponseType(412)]
         [ProducesResponseType(500)]
         public async Task<IActionResult> ObterDadosGraficoIdLp([FromBody] DadosGraficoRequisicaoDTO dadosGraficoIdLpRequisicao) {
-            var enumHttpStatusCodigo = EnumHttpStatusCodigo.InternalServerError;
+            var enumHttpStatusCodigo = EnumHttpStatusCodigo.CODIGO_500;
 
             // Obtém serviço do gráfico conforme o tipo informado na requisição
             var iGraficoServico = _iGraficoFabricaServico.ObterGraficoServicoPorTipo(dadosGraficoIdLpRequisicao.Tipo);
             if (OperacaoValida()) {
                 enumHttpStatusCodigo = await ValidarDadosGraficos(iGraficoServico, dadosGraficoIdLpRequisicao);
-                if (enumHttpStatusCodigo.Equals(EnumHttpStatusCodigo.Ok)) {
+                if (enumHttpStatusCodigo.Equals(EnumHttpStatusCodigo.CODIGO_200)) {
                     var dadosGrafico = await iGraficoServico.ObterDadosGrafico(dadosGraficoIdLpRequisicao);
                     if (OperacaoValida()) {
                         return CustomResponse(enumHttpStatusCodigo, dadosGrafico, "Consulta realizada com sucesso");
                     }
                     else {
-                        return CustomResponse(EnumHttpStatusCodigo.BadRequest);
+                        return CustomResponse(EnumHttpStatusCodigo.CODIGO_400);
                     }
                 }
             }
             else {
-                return CustomResponse(EnumHttpStatusCodigo.PreconditionFailed);
+                return CustomResponse(EnumHttpStatusCodigo.CODIGO_412);
             }
 
             return CustomResponse(enumHttpStatusCodigo);
@@ -59,29 +59,29 @@ namespace TalvoTro.Controllers.Grafico {
             // Valida o integrador do gráfico
             var integradorValido = iGraficoServico.ValidarIntegrador(dadosGraficoIdLpRequisicao.Integrador);
             if (!integradorValido) {
-                return EnumHttpStatusCodigo.Forbidden;
+                return EnumHttpStatusCodigo.CODIGO_403;
             }
 
             // Verifica se o gráfico está ativo para o código e o tipo informados
             var temGraficoAtivo = await iGraficoServico.ValidarPermissaoAtivo(
                 dadosGraficoIdLpRequisicao.Codigo, dadosGraficoIdLpRequisicao.Tipo);
             if (!temGraficoAtivo) {
-                return EnumHttpStatusCodigo.Forbidden;
+                return EnumHttpStatusCodigo.CODIGO_403;
             }
 
             // Valida se o integrador tem permissão para obter os dados do gráfico informado
             var temPermissaoGrafico = iGraficoServico.ValidarPermissaoGrafico(dadosGraficoIdLpRequisicao.Tipo);
             if (!temPermissaoGrafico) {
-                return EnumHttpStatusCodigo.Forbidden;
+                return EnumHttpStatusCodigo.CODIGO_403;
             }
 
             // Valida os parâmetros do gráfico
             var ValidarVigencia = iGraficoServico.ValidarParametrosGrafico(dadosGraficoIdLpRequisicao);
             if (!ValidarVigencia) {
-                return EnumHttpStatusCodigo.PreconditionFailed;
+                return EnumHttpStatusCodigo.CODIGO_412;
             }
 
-            return EnumHttpStatusCodigo.Ok;
+            return EnumHttpStatusCodigo.CODIGO_200;
         }
     }
 }

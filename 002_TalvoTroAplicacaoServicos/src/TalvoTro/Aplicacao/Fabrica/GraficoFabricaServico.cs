@@ -39,7 +39,7 @@ namespace TalvoTro.Aplicacao.Fabrica
                 default:
                     // Unknown codes return null together with a PreconditionFailed notification,
                     // so callers must check for null before using the service.
-                    RegistrarNotificacao(EnumHttpStatusCodigo.PreconditionFailed.ObterDescricaoEnum());
+                    RegistrarNotificacao(EnumHttpStatusCodigo.CODIGO_412.ObterDescricaoEnum());
                     break;
             }
             return graficoServico;

@@ -1,0 +1,8 @@
+namespace TalvoTro.Dominio.Interfaces.Servicos.Graficos;
+
+/// <summary>
+/// Serviço do gráfico longo prazo (tipo "LP").
+/// </summary>
+public interface IGraficoLongoPrazoServico : IGraficoServico
+{
+}
