@@ -91,7 +91,8 @@ namespace TalvoTro.Aplicacao.Servicos.Autenticacao
                         new Claim("DataGeracaoToken", MetodosGeral.FormatarDateTimeParaString(MetodosGeral.ObterDataHoraAtual())),
                         new Claim("DataExpiracaoToken", MetodosGeral.FormatarDateTimeParaString(dadosAutenticacaoTokenDTO.DataVencimento)),
                     }),
-                    Expires = dadosAutenticacaoTokenDTO.DataVencimento,
+                    //DataVencimento é hora de Brasília; o token vence no instante UTC correspondente
+                    Expires = TimeZoneInfo.ConvertTimeToUtc(DateTime.SpecifyKind(dadosAutenticacaoTokenDTO.DataVencimento.Value, DateTimeKind.Unspecified), TimeZoneInfo.FindSystemTimeZoneById("E. South America Standard Time")),
                     SigningCredentials = new(new SymmetricSecurityKey(chave), SecurityAlgorithms.HmacSha256Signature),
                 };
 

@@ -129,8 +129,8 @@ namespace TalvoTro.Aplicacao.Servicos.Autenticacao
                     dadosAutenticacaoTokenDTO.Id = MetodosGeral.GerarIdAleatorio();
                     dadosAutenticacaoTokenDTO.Nome = dadosAutenticacaoTokenDTO.Nome?.AplicarComandoTrim();
                     // The validity date is today at 23:59:59. The due date is midnight of today
-                    // plus TempoExpiracaoEmDias, so with 1 day a login at 10:00 gets tomorrow
-                    // 00:00.
+                    // plus TempoExpiracaoEmDias, both in Brasília time, so with 1 day a login at
+                    // 10:00 gets tomorrow 00:00 there; TokenServico turns it into the UTC instant.
                     dadosAutenticacaoTokenDTO.DataValidade = MetodosGeral.ObterDataHoraPersonalizado(DateOnly.FromDateTime(MetodosGeral.ObterDataHoraAtual()), new TimeSpan(23, 59, 59));
                     dadosAutenticacaoTokenDTO.DataVencimento = MetodosGeral.ObterDataHoraPersonalizado(DateOnly.FromDateTime(MetodosGeral.ObterDataHoraAtual().AddDays(_VariaveisAmbienteConfiguracaoDTO.DadosConfiguracaoTokenDTO.TempoExpiracaoEmDias)), new TimeSpan(00, 00, 00));
                     // Turns the binary permission block into the "start:end, ..." text that

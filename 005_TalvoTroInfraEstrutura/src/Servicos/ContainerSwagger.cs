@@ -186,6 +186,9 @@ public static class ContainerSwagger
                     // Método chamado quando o desafio de autenticação falha
                     OnChallenge = async context =>
                     {
+                        // A resposta escrita abaixo é a última palavra: o handler não define o status de novo.
+                        context.HandleResponse();
+
                         // Services are resolved per request from RequestServices, because these
                         // handlers are built once at startup.
                         ILogHistoricoDadosServico _logHistoricoDadosServico = context.HttpContext.RequestServices.GetRequiredService<ILogHistoricoDadosServico>();
