@@ -33,8 +33,8 @@ public class BdBolsasRepositorio<TEntity> : IBdBolsasRepositorio<TEntity> where 
     }
     public async Task ExecutarStoredProcedure(string sqlQuery, DynamicParameters parameters)
     {
-        using IDbConnection conexaoEcUsersDados = new SqlConnection(_VariaveisAmbienteConfiguracaoDTO.StringConexãoBdEcUsers);
-        await conexaoEcUsersDados.ExecuteAsync(sqlQuery, parameters, commandType: CommandType.StoredProcedure);
+        using IDbConnection conexaoBolsasDados = new SqlConnection(_VariaveisAmbienteConfiguracaoDTO.StringConexãoBdBolsas);
+        await conexaoBolsasDados.ExecuteAsync(sqlQuery, parameters, commandType: CommandType.StoredProcedure);
     }
     /// <summary>
     /// Dapper buffers every row by default, so the whole result is in memory before the connection

@@ -32,8 +32,8 @@ public class EgScotRepositorio<TEntity> : IEgScotRepositorio<TEntity> where TEnt
     }
     public async Task ExecutarStoredProcedure(string sqlQuery, DynamicParameters parameters)
     {
-        using IDbConnection conexaoEcUsersDados = new SqlConnection(_VariaveisAmbienteConfiguracaoDTO.StringConexãoBdEcUsers);
-        await conexaoEcUsersDados.ExecuteAsync(sqlQuery, parameters, commandType: CommandType.StoredProcedure);
+        using IDbConnection conexaoEgscotDados = new SqlConnection(_VariaveisAmbienteConfiguracaoDTO.StringConexãoBdEgscot);
+        await conexaoEgscotDados.ExecuteAsync(sqlQuery, parameters, commandType: CommandType.StoredProcedure, commandTimeout: _VariaveisAmbienteConfiguracaoDTO.LimiteTempoConexaoBancoDados);
     }
     public async Task<IEnumerable<TEntity>> ObterTodosPorQuery(string sqlQuery)
     {

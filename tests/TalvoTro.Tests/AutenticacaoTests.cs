@@ -71,6 +71,16 @@ public class AutenticacaoTests
     }
 
     [Fact]
+    public void Base64ComTextoUtf8()
+    {
+        string texto = "Olá, ação €";
+        string base64 = Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(texto));
+
+        Assert.Equal(base64, MetodosBase64.EncodeToBase64(texto));
+        Assert.Equal(texto, MetodosBase64.DecodeBase64ToString(base64));
+    }
+
+    [Fact]
     public void ValidarDadosTokensComparaOsDoisTokens()
     {
         var servico = new TokenServico(new VariaveisAmbienteConfiguracaoDTO(), null!, null!, null!, new NotificacaoServico());
@@ -84,5 +94,6 @@ public class AutenticacaoTests
         Assert.False(servico.ValidarDadosTokens(original with { PermissoesDetalhada = "30:40, 10:20" }, original));
         Assert.False(servico.ValidarDadosTokens(original with { Id = "outro" }, original));
         Assert.False(servico.ValidarDadosTokens(original, original with { DataValidade = original.DataValidade.AddDays(-1) }));
+        Assert.True(servico.ValidarDadosTokens(original, original with { DataValidade = original.DataValidade.AddDays(1) }));
     }
 }

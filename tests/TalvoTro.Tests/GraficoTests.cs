@@ -1,7 +1,12 @@
 using System.IdentityModel.Tokens.Jwt;
+using System.Net.Http.Json;
 using System.Text;
 using System.Text.Json;
+using Microsoft.AspNetCore.Http;
 using Microsoft.IdentityModel.Tokens;
+using TalvoTro.Aplicacao.Servicos.Graficos;
+using TalvoTro.Aplicacao.Servicos.Notificacoes;
+using TalvoTro.Dominio.DTO.VariaveisAmbiente;
 using TalvoTro.Dominio.MetodosCompartilhados;
 using Xunit;
 
@@ -43,6 +48,14 @@ public class GraficoTests
 
         Assert.Equal(200, status);
         Assert.Equal("2026-10-30 00:00:00.000 20 21 19 20.5 10 1000 20000 | 2026-11-02 00:00:00.000 20.5 23 18 19 50 5000 101000", Barras(corpo));
+
+        // Sem dataInicial nem numBarras no corpo valem os padrões (1900-01-01 para LP, 16000 barras).
+        var semPadroes = Requisicao("LP", "PETR4", "M", 0);
+        semPadroes.Remove("dataInicial");
+        semPadroes.Remove("numBarras");
+        var (statusPadrao, corpoPadrao) = await _ambiente.ObterGrafico(await _ambiente.ObterToken(), semPadroes);
+        Assert.Equal(200, statusPadrao);
+        Assert.Equal(Barras(corpo), Barras(corpoPadrao));
     }
 
     [Fact]
@@ -53,6 +66,32 @@ public class GraficoTests
         Assert.Equal(401, status);
         Assert.False(corpo.GetProperty("sucesso").GetBoolean());
         Assert.Equal("Acesso não autorizado. Necessário Autenticação", corpo.GetProperty("mensagem").GetString());
+
+        // Sem [Authorize] no endpoint (aqui, método errado), quem responde é o ValidadorTokenMiddleware.
+        Assert.Equal(401, (int)(await _ambiente.Cliente.GetAsync("/Grafico/obterDadosGraficoIdLp")).StatusCode);
+    }
+
+    [Fact]
+    public async Task FalhaDepoisDoTokenValidadoNaoViraErroDeToken()
+    {
+        string token = await _ambiente.ObterToken();
+        string? conexao = Environment.GetEnvironmentVariable("Quarara_dbEgscot");
+        Environment.SetEnvironmentVariable("Quarara_dbEgscot", "Server=127.0.0.1,1;User Id=sa;Password=x;Encrypt=False;Connect Timeout=2");
+        try
+        {
+            using var fabrica = AmbienteApi.CriarFabrica();
+            var mensagem = new HttpRequestMessage(HttpMethod.Post, "/Grafico/obterDadosGraficoIdLp") { Content = JsonContent.Create(Requisicao("LP", "PETR4", "D", 0)) };
+            mensagem.Headers.Add("Authorization", "Bearer " + token);
+            var resposta = await fabrica.CreateClient().SendAsync(mensagem);
+
+            // O erro do banco de cotações chega como ele é, não como token inválido.
+            Assert.Equal(500, (int)resposta.StatusCode);
+            Assert.Contains("SqlException", await resposta.Content.ReadAsStringAsync());
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("Quarara_dbEgscot", conexao);
+        }
     }
 
     [Fact]
@@ -85,6 +124,17 @@ public class GraficoTests
         Assert.Equal(statusEsperado, status);
     }
 
+    [Fact]
+    public void PermissaoGraficoSemClaimRecusaComNotificacao()
+    {
+        var notificacoes = new NotificacaoServico();
+        var servico = new GraficoIntraDayServico(new VariaveisAmbienteConfiguracaoDTO(),
+            new HttpContextAccessor { HttpContext = new DefaultHttpContext() }, null!, null!, notificacoes, null!);
+
+        Assert.False(servico.ValidarPermissaoGrafico("ID"));
+        Assert.True(notificacoes.TemNotificacao());
+    }
+
     [Theory]
     [InlineData("ID", "D", null, "A", null)]
     [InlineData("ID", "1441", null, "A", null)]
@@ -93,6 +143,7 @@ public class GraficoTests
     [InlineData("LP", "D", null, "A", null)]
     [InlineData("LP", "X", 1, "A", "IPCA")]
     [InlineData("LP", "D", 0, "A", "IPCA")]
+    [InlineData("LP", "X", 0, "A", null)]
     [InlineData("XX", "D", 0, "A", null)]
     public async Task ParametrosInvalidosRetornam412(string tipo, string periodo, int? indexacaotipo, string provento, string? indexadorCodigo)
     {

@@ -235,9 +235,8 @@ namespace TalvoTro.Aplicacao.Servicos.Autenticacao
             bool servidor = tokenAPI.Servidor.Value.Equals(tokenOriginal.Servidor.Value);
             bool permitirDownload = tokenAPI.PermissaoDownloadDeSIDs.Equals(tokenOriginal.PermissaoDownloadDeSIDs);
             bool downloadLP = tokenAPI.DownloadLP.Equals(tokenOriginal.DownloadLP);
-            // Only the original's DataValidade is checked, and it must be today's date; a validity
-            // date of tomorrow fails too, not just an earlier one.
-            bool dataValidade = tokenOriginal.DataValidade.Date.Equals(MetodosGeral.ObterDataHoraAtual().Date);
+            // Only the original's DataValidade is checked, and it must not be before today's date.
+            bool dataValidade = tokenOriginal.DataValidade.Date >= MetodosGeral.ObterDataHoraAtual().Date;
 
             return identificador && usernum && nome && resultadoAPI && servidor && permitirDownload && downloadLP && dataValidade;
         }

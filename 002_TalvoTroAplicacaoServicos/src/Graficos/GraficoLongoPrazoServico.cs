@@ -38,7 +38,8 @@ namespace TalvoTro.Aplicacao.Servicos.Graficos
             bool ehValidoProvento = new string[] { "A", "GD", "VN" }.Any(valor => valor == dadosGraficoIdLpRequisicao.Provento)
                                 && dadosGraficoIdLpRequisicao.NumBarras >= 1 && dadosGraficoIdLpRequisicao.NumBarras <= 50000;
 
-            // Type 0 is not in this set; it is accepted only through the branch below.
+            // Type 0 is not in this set; it is accepted only through the branch below, which still
+            // requires a valid period, provento and bar count.
             bool ehValidoIndexacao = new int[] { 1, 2, 3 }.Any(valor => valor == dadosGraficoIdLpRequisicao.Indexacaotipo);
 
             if (dadosGraficoIdLpRequisicao.Indexacaotipo is null)
@@ -46,7 +47,8 @@ namespace TalvoTro.Aplicacao.Servicos.Graficos
                 RegistrarNotificacao(MetodosEnum.ObterDescricaoEnum(EnumHttpStatusCodigo.CODIGO_412));
                 return false;
             }
-            else if (dadosGraficoIdLpRequisicao.Indexacaotipo.Value.Equals(0) && MetodosGeral.CampoVazioOuNulo(dadosGraficoIdLpRequisicao.IndexadorCodigo))
+            else if (dadosGraficoIdLpRequisicao.Indexacaotipo.Value.Equals(0) && MetodosGeral.CampoVazioOuNulo(dadosGraficoIdLpRequisicao.IndexadorCodigo)
+                     && ehValidoPeriodo && ehValidoProvento)
             {
                 return true;
             }
@@ -55,7 +57,7 @@ namespace TalvoTro.Aplicacao.Servicos.Graficos
                 return true;
             }
 
-            // Also reached for type 0 with a code supplied.
+            // Also reached for type 0 with a code supplied or with invalid parameters.
             RegistrarNotificacao(MetodosEnum.ObterDescricaoEnum(EnumHttpStatusCodigo.CODIGO_412));
             return false;
         }
@@ -71,8 +73,7 @@ namespace TalvoTro.Aplicacao.Servicos.Graficos
             {
                 var paramLog = new DynamicParameters();
                 paramLog.Add("@codigo", dadosGraficoIdLpRequisicao.Codigo);
-                // A null NumBarras or DataInicial throws here; that can pass validation through
-                // the type 0 shortcut.
+                // NumBarras and DataInicial are never null here: both get a default when absent.
                 paramLog.Add("@numbarras", dadosGraficoIdLpRequisicao.NumBarras.Value);
                 paramLog.Add("@dataini", new DateTime(dadosGraficoIdLpRequisicao.DataInicial.Value.Year, dadosGraficoIdLpRequisicao.DataInicial.Value.Month, dadosGraficoIdLpRequisicao.DataInicial.Value.Day));
                 paramLog.Add("@datafim", MetodosGeral.ObterDataHoraAtual());

@@ -121,9 +121,8 @@ namespace TalvoTro.Aplicacao.Servicos.Graficos
             // "ID" selects the intra-day download claim, and any other chart type selects the
             // long-term claim.
             var permissaoGrafico = tipoGrafico.Equals("ID", StringComparison.OrdinalIgnoreCase) ? "PermissaoDownloadDeSIDs" : "DownloadLP";
-            // The claim must equal "SIM", ignoring case. If the claim is absent, the nullable
-            // result is null and the cast to bool throws instead of returning false.
-            var permissaoGraficoValido = (bool)_iHttpContextAccessor.HttpContext.User.FindFirst(x => x.Type == permissaoGrafico)?.Value?.Equals("SIM", StringComparison.OrdinalIgnoreCase);
+            // The claim must equal "SIM", ignoring case; an absent claim counts as not allowed.
+            var permissaoGraficoValido = _iHttpContextAccessor.HttpContext.User.FindFirst(x => x.Type == permissaoGrafico)?.Value?.Equals("SIM", StringComparison.OrdinalIgnoreCase) == true;
 
             if (permissaoGraficoValido)
                 return permissaoGraficoValido;

@@ -8,8 +8,9 @@ namespace TalvoTro.Dominio.MetodosCompartilhados
         // Codifica uma string para Base64
         public static string EncodeToBase64(string s)
         {
-            // Each group of 3 characters becomes 4 output symbols, so "abc" (3 chars) yields 4
-            // chars and "abcd" (4 chars) yields 8.
+            // The text is encoded as UTF-8 first, one char per byte, so each group of 3 bytes
+            // becomes 4 output symbols: "abc" yields 4 chars and "abcd" yields 8.
+            s = Encoding.Latin1.GetString(Encoding.UTF8.GetBytes(s));
             int length = s.Length;
             string result = "";
             int i = 0;
@@ -20,8 +21,7 @@ namespace TalvoTro.Dominio.MetodosCompartilhados
 
                 if (length >= 3)
                 {
-                    // Each char is shifted as a whole 16-bit value, so only chars below 256 fit
-                    // their 8-bit slot; higher chars overlap into the neighbouring bits.
+                    // Each char holds one UTF-8 byte, so it fits its 8-bit slot.
                     ulong value = ((ulong)s[i] << 16) | ((ulong)s[i + 1] << 8) | ((ulong)s[i + 2]);
                     b0 = (byte)((value >> 18) & 0x3F);
                     result += Base64Char(b0);
@@ -81,8 +81,8 @@ namespace TalvoTro.Dominio.MetodosCompartilhados
                 int b2 = Base64Byte(input[i + 2]);
                 int b3 = Base64Byte(input[i + 3]);
 
-                // Four 6-bit values rebuild 24 bits, which split back into up to three 8-bit
-                // chars.
+                // Four 6-bit values rebuild 24 bits, which split back into up to three bytes,
+                // kept one per char until the UTF-8 decoding below.
                 int value = (b0 << 18) | (b1 << 12) | (b2 << 6) | b3;
 
                 resultado.Append((char)((value >> 16) & 0xFF));
@@ -99,7 +99,7 @@ namespace TalvoTro.Dominio.MetodosCompartilhados
                 i += 4;
             }
 
-            return resultado.ToString();
+            return Encoding.UTF8.GetString(Encoding.Latin1.GetBytes(resultado.ToString()));
         }
 
         // Obtém o valor correspondente ao caractere Base64

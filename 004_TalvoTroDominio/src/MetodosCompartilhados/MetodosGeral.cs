@@ -71,9 +71,8 @@ namespace TalvoTro.Dominio.MetodosCompartilhados
             // The day is subtracted in UTC before converting, so the result is the current Brazil
             // time minus 24 hours, not midnight.
             dataHoraNoBrasil = dataHoraNoBrasil.AddDays(-1);
-            // The returned value has Kind Unspecified, unlike the parsed branch which returns Kind
-            // Utc.
-            return TimeZoneInfo.ConvertTimeFromUtc(dataHoraNoBrasil.ToUniversalTime(), brasilTimeZone);
+            // Marked Utc, like the parsed branch.
+            return DateTime.SpecifyKind(TimeZoneInfo.ConvertTimeFromUtc(dataHoraNoBrasil.ToUniversalTime(), brasilTimeZone), DateTimeKind.Utc);
         }
         
         // Obter o valor para armazenar no integer
@@ -165,9 +164,8 @@ namespace TalvoTro.Dominio.MetodosCompartilhados
         // Substituir texto
         public static string SubstituirString(this string texto, string textoParaTrocar, string textoNovo)
         {
-            // The second argument is a regex pattern, so characters like "." or "(" act as pattern
-            // syntax, not literals.
-            return Regex.Replace(texto, textoParaTrocar, textoNovo, RegexOptions.IgnoreCase);
+            // The text to replace is escaped, so characters like "." or "(" are taken literally.
+            return Regex.Replace(texto, Regex.Escape(textoParaTrocar), textoNovo, RegexOptions.IgnoreCase);
         }
     }
 }

@@ -36,6 +36,7 @@ namespace TalvoTro.Middleware {
                 var tokenServico = context.RequestServices.GetRequiredService<ITokenServico>();
                 var logHistoricoDadosServico = context.RequestServices.GetRequiredService<ILogHistoricoDadosServico>();
                 var usuarioTokenServico = context.RequestServices.GetRequiredService<IUsuarioTokenServico>();
+                var tokenValidado = false;
 
                 try {
                     // Descriptografa o token
@@ -60,6 +61,8 @@ namespace TalvoTro.Middleware {
                                 // Grava dados
                                 await GravarLogSucesso(context, logHistoricoDadosServico, dadosParametroTokenAPI.UserNum);
 
+                                // Um erro daqui em diante não é do token e segue adiante
+                                tokenValidado = true;
                                 await _next(context);
                                 return;
                             }
@@ -81,10 +84,15 @@ namespace TalvoTro.Middleware {
                         return;
                     }
                 }
-                catch (Exception) {
+                catch (Exception) when (!tokenValidado) {
                     await GravarLogErro(context, logHistoricoDadosServico, 0, dadosContextoResposta_500);
                     return;
                 }
+            }
+            else {
+                // Sem o cabeçalho Authorization a requisição não é autorizada
+                await GravarLogErro(context, context.RequestServices.GetRequiredService<ILogHistoricoDadosServico>(), 0,
+                    new DadosContextoRespostaDTO(false, EnumHttpStatusCodigo.CODIGO_401));
             }
         }
 

@@ -102,13 +102,13 @@ public record DadosGraficoRequisicaoDTO
     public int? NumBarras 
     {
         get => _numBarras;
-        // Null or anything above 16000 becomes 16000, so the value read back is never null; zero
-        // and negatives pass through unchanged.
+        // Null or anything above 16000 becomes 16000, and an absent field keeps the initial 16000,
+        // so the value read back is never null; zero and negatives pass through unchanged.
         set => _numBarras = value is null || value > 16000
                             ? 16000
                             : value;
     }
-    private int? _numBarras;
+    private int? _numBarras = 16000;
 
 
     /// <summary>
@@ -118,19 +118,19 @@ public record DadosGraficoRequisicaoDTO
     [DataType(DataType.Date, ErrorMessage = "O campo {0} não está no formato de uma data valida. Formato permitido é yyyy-MM-dd")]
     public DateOnly? DataInicial
     {
-        get => _dataInicial;
-        set
+        get
         {
-            // DataInicial reads Tipo, so Tipo must already be set when this runs; with a Tipo
-            // other than "ID" or "LP", a missing date stays null.
+            // The default is applied on read, since the field may be absent from the body or come
+            // before Tipo; with a Tipo other than "ID" or "LP", a missing date stays null.
             var dataReferencia = DateTime.Now.AddMonths(-12);
-            _dataInicial =
-                !value.HasValue && Tipo == "ID"
+            return
+                !_dataInicial.HasValue && Tipo == "ID"
                 ? new DateOnly(dataReferencia.Year, dataReferencia.Month, dataReferencia.Day)
-                : !value.HasValue && Tipo == "LP"
+                : !_dataInicial.HasValue && Tipo == "LP"
                 ? new DateOnly(year: 1900, month: 01, day: 01)
-                : value;
+                : _dataInicial;
         }
+        set => _dataInicial = value;
     }
     private DateOnly? _dataInicial;
 
