@@ -90,8 +90,7 @@ namespace TalvoTro.Aplicacao.Servicos.Graficos
             {
                 var paramLog = new DynamicParameters();
                 paramLog.Add("@codigo", dadosGraficoIdLpRequisicao.Codigo);
-                // NumBarras and DataInicial are read with .Value, so a null here throws and goes
-                // to the error path.
+                // NumBarras and DataInicial are never null here: both get a default when absent.
                 paramLog.Add("@numbarras", dadosGraficoIdLpRequisicao.NumBarras.Value);
                 // Only the date part is kept, so the range starts at midnight of the start day,
                 // e.g. 14:35 becomes 00:00.
