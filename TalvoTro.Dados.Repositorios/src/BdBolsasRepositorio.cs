@@ -31,10 +31,10 @@ public class BdBolsasRepositorio<TEntity> : IBdBolsasRepositorio<TEntity> where 
         using IDbConnection conexaoBolsasDados = new SqlConnection(_VariaveisAmbienteConfiguracaoDTO.StringConexãoBdBolsas);
         await conexaoBolsasDados.ExecuteAsync(sqlQuery, parameters);
     }
-    public async Task ExecutarStoredProcedure(string sqlQuery, DynamicParameters parameters)
+    public async Task ExecutarStoredProcedure(string nomeProcedure, DynamicParameters parameters)
     {
         using IDbConnection conexaoBolsasDados = new SqlConnection(_VariaveisAmbienteConfiguracaoDTO.StringConexãoBdBolsas);
-        await conexaoBolsasDados.ExecuteAsync(sqlQuery, parameters, commandType: CommandType.StoredProcedure);
+        await conexaoBolsasDados.ExecuteAsync(nomeProcedure, parameters, commandType: CommandType.StoredProcedure);
     }
     /// <summary>
     /// Dapper buffers every row by default, so the whole result is in memory before the connection

@@ -30,10 +30,10 @@ public class EcUsersRepositorio<TEntity> : IEcUsersRepositorio<TEntity> where TE
         using IDbConnection conexaoEcUsersDados = new SqlConnection(_VariaveisAmbienteConfiguracaoDTO.StringConexãoBdEcUsers);
         await conexaoEcUsersDados.ExecuteAsync(sqlQuery, parameters);
     }
-    public async Task ExecutarStoredProcedure(string sqlQuery, DynamicParameters parameters)
+    public async Task ExecutarStoredProcedure(string nomeProcedure, DynamicParameters parameters)
     {
         using IDbConnection conexaoEcUsersDados = new SqlConnection(_VariaveisAmbienteConfiguracaoDTO.StringConexãoBdEcUsers);
-        await conexaoEcUsersDados.ExecuteAsync(sqlQuery, parameters, commandType: CommandType.StoredProcedure);
+        await conexaoEcUsersDados.ExecuteAsync(nomeProcedure, parameters, commandType: CommandType.StoredProcedure);
     }
     public async Task<IEnumerable<TEntity>> ObterTodosPorQuery(string sqlQuery)
     {

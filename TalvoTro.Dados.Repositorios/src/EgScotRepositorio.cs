@@ -30,10 +30,10 @@ public class EgScotRepositorio<TEntity> : IEgScotRepositorio<TEntity> where TEnt
         using IDbConnection conexaoEgscotDados = new SqlConnection(_VariaveisAmbienteConfiguracaoDTO.StringConexãoBdEgscot);
         await conexaoEgscotDados.ExecuteAsync(sqlQuery, parameters, commandTimeout: _VariaveisAmbienteConfiguracaoDTO.LimiteTempoConexaoBancoDados);
     }
-    public async Task ExecutarStoredProcedure(string sqlQuery, DynamicParameters parameters)
+    public async Task ExecutarStoredProcedure(string nomeProcedure, DynamicParameters parameters)
     {
         using IDbConnection conexaoEgscotDados = new SqlConnection(_VariaveisAmbienteConfiguracaoDTO.StringConexãoBdEgscot);
-        await conexaoEgscotDados.ExecuteAsync(sqlQuery, parameters, commandType: CommandType.StoredProcedure, commandTimeout: _VariaveisAmbienteConfiguracaoDTO.LimiteTempoConexaoBancoDados);
+        await conexaoEgscotDados.ExecuteAsync(nomeProcedure, parameters, commandType: CommandType.StoredProcedure, commandTimeout: _VariaveisAmbienteConfiguracaoDTO.LimiteTempoConexaoBancoDados);
     }
     public async Task<IEnumerable<TEntity>> ObterTodosPorQuery(string sqlQuery)
     {

@@ -115,11 +115,11 @@ namespace TalvoTro.Aplicacao.Servicos.Autenticacao
                 //Retorno Token
                 return dadosAutenticacaoRespostaDTO;
             }
-            catch (Exception execao)
+            catch (Exception excecao)
             {
                 // Errors become notifications instead of exceptions, so callers must check
                 // notifications; the returned DTO may be fully empty or partly filled.
-                RegistrarNotificacao(execao.Message);
+                RegistrarNotificacao(excecao.Message);
             }
             return dadosAutenticacaoRespostaDTO;
         }
@@ -130,7 +130,7 @@ namespace TalvoTro.Aplicacao.Servicos.Autenticacao
 
             // Issuer and audience are set but not enforced; only the signature and expiry are
             // checked, and ClockSkew of zero rejects a token the moment Expires passes.
-            TokenValidationParameters token_Validacao = new()
+            TokenValidationParameters tokenValidacao = new()
             {
                 //Validando apenas assinatura do token e tempo de vida definido
                 ValidateIssuer = false,
@@ -151,7 +151,7 @@ namespace TalvoTro.Aplicacao.Servicos.Autenticacao
             {
                 // ValidateToken throws on a bad signature or an expired token instead of returning
                 // false, so callers must catch; false is returned only for empty input.
-                ClaimsIdentity verificarSeValido = tokenHandler.ValidateToken(token, token_Validacao, out SecurityToken tokenSeguro).Identity as ClaimsIdentity;
+                ClaimsIdentity verificarSeValido = tokenHandler.ValidateToken(token, tokenValidacao, out SecurityToken tokenSeguro).Identity as ClaimsIdentity;
                 return verificarSeValido is ClaimsIdentity;
             }
         }
@@ -209,13 +209,13 @@ namespace TalvoTro.Aplicacao.Servicos.Autenticacao
             bool usernum = tokenAPI.UserNum.Value.Equals(tokenOriginal.UserNum.Value);
             bool nome = tokenAPI.Nome.Equals(tokenOriginal.Nome, StringComparison.OrdinalIgnoreCase);
             //Testando se as permissões do token original tem a mesma quantidade e se as permissões são as mesmas do token enviado em requisição
-            string[] PermissoesTokenApi = tokenAPI.PermissoesDetalhada?.Split(',');
-            string[] PermissoesTokenOriginal = tokenOriginal.PermissoesDetalhada.Split(',');
-            if (PermissoesTokenApi.Length < PermissoesTokenOriginal.Length)
+            string[] permissoesTokenApi = tokenAPI.PermissoesDetalhada?.Split(',');
+            string[] permissoesTokenOriginal = tokenOriginal.PermissoesDetalhada.Split(',');
+            if (permissoesTokenApi.Length < permissoesTokenOriginal.Length)
             {
                 resultadoAPI = false;
             }
-            else if (PermissoesTokenApi.Length > PermissoesTokenOriginal.Length)
+            else if (permissoesTokenApi.Length > permissoesTokenOriginal.Length)
             {
                 resultadoAPI = false;
             }
@@ -223,9 +223,9 @@ namespace TalvoTro.Aplicacao.Servicos.Autenticacao
             {
                 // Permissions are compared in order and by exact case, so "A,B" and "B,A" do not
                 // match.
-                for (int i = 0; i <= PermissoesTokenApi.Length - 1; i++)
+                for (int i = 0; i <= permissoesTokenApi.Length - 1; i++)
                 {
-                    if (!PermissoesTokenApi[i].Equals(PermissoesTokenOriginal[i]))
+                    if (!permissoesTokenApi[i].Equals(permissoesTokenOriginal[i]))
                     {
                         resultadoAPI = false;
                     }

@@ -15,13 +15,13 @@ namespace TalvoTro.Aplicacao.Servicos.Graficos
     {
         private readonly IGraficoIntraDayRepositorio _iGraficoIntraDayRepositorio;
 
-        public GraficoIntraDayServico(VariaveisAmbienteConfiguracaoDTO VariaveisAmbienteConfiguracaoDTO,
+        public GraficoIntraDayServico(VariaveisAmbienteConfiguracaoDTO variaveisAmbienteConfiguracaoDTO,
                                       IHttpContextAccessor iHttpContextAccessor,
                                       ILogHistoricoDadosServico iLogHistoricoDadosServico,
                                       IGraficoIntraDayRepositorio iGraficoIntraDayRepositorio,
                                       INotificacaoServico iNotificacaoServico,
                                       IGraficoAtivoRepositorio iGraficoAtivoRepositorio)
-                                      : base(VariaveisAmbienteConfiguracaoDTO,
+                                      : base(variaveisAmbienteConfiguracaoDTO,
                                              iHttpContextAccessor, 
                                              iLogHistoricoDadosServico,
                                              iNotificacaoServico,
@@ -88,19 +88,19 @@ namespace TalvoTro.Aplicacao.Servicos.Graficos
             IEnumerable<DadosGraficoIDRetornoDTO> dadosGraficoIDRetornoDTO = Enumerable.Empty<DadosGraficoIDRetornoDTO>();
             try
             {
-                var paramLog = new DynamicParameters();
-                paramLog.Add("@codigo", dadosGraficoIdLpRequisicao.Codigo);
+                var dynamicParameters = new DynamicParameters();
+                dynamicParameters.Add("@codigo", dadosGraficoIdLpRequisicao.Codigo);
                 // NumBarras and DataInicial are never null here: both get a default when absent.
-                paramLog.Add("@numbarras", dadosGraficoIdLpRequisicao.NumBarras.Value);
+                dynamicParameters.Add("@numbarras", dadosGraficoIdLpRequisicao.NumBarras.Value);
                 // Only the date part is kept, so the range starts at midnight of the start day,
                 // e.g. 14:35 becomes 00:00.
-                paramLog.Add("@dataini", new DateTime(dadosGraficoIdLpRequisicao.DataInicial.Value.Year, dadosGraficoIdLpRequisicao.DataInicial.Value.Month, dadosGraficoIdLpRequisicao.DataInicial.Value.Day));
-                paramLog.Add("@datafim", MetodosGeral.ObterDataHoraAtual());
-                paramLog.Add("@periodo", dadosGraficoIdLpRequisicao.Periodo);
+                dynamicParameters.Add("@dataini", new DateTime(dadosGraficoIdLpRequisicao.DataInicial.Value.Year, dadosGraficoIdLpRequisicao.DataInicial.Value.Month, dadosGraficoIdLpRequisicao.DataInicial.Value.Day));
+                dynamicParameters.Add("@datafim", MetodosGeral.ObterDataHoraAtual());
+                dynamicParameters.Add("@periodo", dadosGraficoIdLpRequisicao.Periodo);
                 // Intraday always sends A, whatever Provento the request carries.
-                paramLog.Add("@continuos", "A");
+                dynamicParameters.Add("@continuos", "A");
 
-                dadosGraficoIDRetornoDTO = await _iGraficoIntraDayRepositorio.ObterDadosGraficoIntraDay("SP_EVLENOR_INTRADAY_v2", paramLog);
+                dadosGraficoIDRetornoDTO = await _iGraficoIntraDayRepositorio.ObterDadosGraficoIntraDay("SP_EVLENOR_INTRADAY_v2", dynamicParameters);
                 // The success log is written only after the query returns; if logging throws, the
                 // data already read is discarded and the error path runs.
                 await GravarLogSucesso(dadosGraficoIdLpRequisicao, "SP_EVLENOR_INTRADAY_v2");

@@ -15,13 +15,13 @@ namespace TalvoTro.Aplicacao.Servicos.Graficos
     {
         private readonly IGraficoLongoPrazoRepositorio _iGraficoLongoPrazoRepositorio;
       
-        public GraficoLongoPrazoServico(VariaveisAmbienteConfiguracaoDTO VariaveisAmbienteConfiguracaoDTO,
+        public GraficoLongoPrazoServico(VariaveisAmbienteConfiguracaoDTO variaveisAmbienteConfiguracaoDTO,
                                         IHttpContextAccessor iHttpContextAccessor,        
                                         ILogHistoricoDadosServico iLogHistoricoDadosServico,
                                         IGraficoLongoPrazoRepositorio iGraficoLongoPrazoRepositorio,
                                         INotificacaoServico iNotificacaoServico,
                                         IGraficoAtivoRepositorio iGraficoAtivoRepositorio)
-                                        : base(VariaveisAmbienteConfiguracaoDTO,
+                                        : base(variaveisAmbienteConfiguracaoDTO,
                                                iHttpContextAccessor,                                               
                                                iLogHistoricoDadosServico,
                                                iNotificacaoServico,
@@ -71,16 +71,16 @@ namespace TalvoTro.Aplicacao.Servicos.Graficos
             IEnumerable<DadosGraficoLPRetornoDTO> dadosGraficoRetorno = Enumerable.Empty<DadosGraficoLPRetornoDTO>();
             try
             {
-                var paramLog = new DynamicParameters();
-                paramLog.Add("@codigo", dadosGraficoIdLpRequisicao.Codigo);
+                var dynamicParameters = new DynamicParameters();
+                dynamicParameters.Add("@codigo", dadosGraficoIdLpRequisicao.Codigo);
                 // NumBarras and DataInicial are never null here: both get a default when absent.
-                paramLog.Add("@numbarras", dadosGraficoIdLpRequisicao.NumBarras.Value);
-                paramLog.Add("@dataini", new DateTime(dadosGraficoIdLpRequisicao.DataInicial.Value.Year, dadosGraficoIdLpRequisicao.DataInicial.Value.Month, dadosGraficoIdLpRequisicao.DataInicial.Value.Day));
-                paramLog.Add("@datafim", MetodosGeral.ObterDataHoraAtual());
-                paramLog.Add("@periodo", dadosGraficoIdLpRequisicao.Periodo);
-                paramLog.Add("@continuos", dadosGraficoIdLpRequisicao.Provento);
+                dynamicParameters.Add("@numbarras", dadosGraficoIdLpRequisicao.NumBarras.Value);
+                dynamicParameters.Add("@dataini", new DateTime(dadosGraficoIdLpRequisicao.DataInicial.Value.Year, dadosGraficoIdLpRequisicao.DataInicial.Value.Month, dadosGraficoIdLpRequisicao.DataInicial.Value.Day));
+                dynamicParameters.Add("@datafim", MetodosGeral.ObterDataHoraAtual());
+                dynamicParameters.Add("@periodo", dadosGraficoIdLpRequisicao.Periodo);
+                dynamicParameters.Add("@continuos", dadosGraficoIdLpRequisicao.Provento);
 
-                dadosGraficoRetorno = await _iGraficoLongoPrazoRepositorio.ObterDadosGraficoLongoPrazo("SP_EVLENOR_DIARIO_v2", paramLog);
+                dadosGraficoRetorno = await _iGraficoLongoPrazoRepositorio.ObterDadosGraficoLongoPrazo("SP_EVLENOR_DIARIO_v2", dynamicParameters);
                 await GravarLogSucesso(dadosGraficoIdLpRequisicao, "SP_EVLENOR_DIARIO_v2");
 
                 return dadosGraficoRetorno!;

@@ -15,9 +15,9 @@ namespace TalvoTro.Aplicacao.Servicos.Notificacoes
             _notificacoes = [];
         }
 
-        public void RegistrarNotificacao(NotificacaoDTO notification)
+        public void RegistrarNotificacao(NotificacaoDTO notificacao)
         {
-            _notificacoes.Add(notification);
+            _notificacoes.Add(notificacao);
         }
 
         /// <summary>

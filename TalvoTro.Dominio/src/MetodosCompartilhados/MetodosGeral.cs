@@ -67,12 +67,12 @@ namespace TalvoTro.Dominio.MetodosCompartilhados
             TimeZoneInfo brasilTimeZone = TimeZoneInfo.FindSystemTimeZoneById("E. South America Standard Time"); // Brasil - UTC-3h
             
             // Obter data e hora atual, subtrair um dia e converter para o horário do Brasil
-            DateTime dataHoraNoBrasil = DateTime.UtcNow;
+            DateTime dataHoraUtc = DateTime.UtcNow;
             // The day is subtracted in UTC before converting, so the result is the current Brazil
             // time minus 24 hours, not midnight.
-            dataHoraNoBrasil = dataHoraNoBrasil.AddDays(-1);
+            dataHoraUtc = dataHoraUtc.AddDays(-1);
             // Marked Utc, like the parsed branch.
-            return DateTime.SpecifyKind(TimeZoneInfo.ConvertTimeFromUtc(dataHoraNoBrasil.ToUniversalTime(), brasilTimeZone), DateTimeKind.Utc);
+            return DateTime.SpecifyKind(TimeZoneInfo.ConvertTimeFromUtc(dataHoraUtc.ToUniversalTime(), brasilTimeZone), DateTimeKind.Utc);
         }
         
         // Obter o valor para armazenar no integer
@@ -95,10 +95,10 @@ namespace TalvoTro.Dominio.MetodosCompartilhados
             TimeZoneInfo brasilTimeZone = TimeZoneInfo.FindSystemTimeZoneById("E. South America Standard Time"); // Brasil - UTC-3h
             
             // Obter a data e hora atual
-            DateTime dataHoraNoBrasil = DateTime.UtcNow;
+            DateTime dataHoraUtc = DateTime.UtcNow;
         
             // Obter a data e hora correta para o ambiente informado (BRASIL)
-            return TimeZoneInfo.ConvertTimeFromUtc(dataHoraNoBrasil.ToUniversalTime(), brasilTimeZone);
+            return TimeZoneInfo.ConvertTimeFromUtc(dataHoraUtc.ToUniversalTime(), brasilTimeZone);
         }
         
         // Obter configurações para trabalhar com arquivo Json

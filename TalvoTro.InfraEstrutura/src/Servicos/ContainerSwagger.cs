@@ -141,37 +141,37 @@ public static class ContainerSwagger
                             DadosContextoRespostaDTO dadosContextoResposta_401 = new(false, EnumHttpStatusCodigo.CODIGO_401);
                             DadosContextoRespostaDTO dadosContextoResposta_511 = new(false, EnumHttpStatusCodigo.CODIGO_511);
 
-                            VariaveisAmbienteConfiguracaoDTO _variaveisAmbienteConfiguracaoDTO = context.HttpContext.RequestServices.GetRequiredService<VariaveisAmbienteConfiguracaoDTO>();
-                            ITokenServico _tokenServico = context.HttpContext.RequestServices.GetRequiredService<ITokenServico>();
+                            VariaveisAmbienteConfiguracaoDTO variaveisAmbienteConfiguracaoDTO = context.HttpContext.RequestServices.GetRequiredService<VariaveisAmbienteConfiguracaoDTO>();
+                            ITokenServico tokenServico = context.HttpContext.RequestServices.GetRequiredService<ITokenServico>();
 
                             // Only the exact prefix "Bearer " is removed; any other casing or
                             // spacing stays in the value and is then decoded as-is.
-                            string _auth = authorization!.ToString().SubstituirString("Bearer ", "");
+                            string auth = authorization!.ToString().SubstituirString("Bearer ", "");
 
                             // Without a usable value no token is set, and the challenge handler
                             // answers the request.
-                            if (_auth.CampoVazioOuNulo())
+                            if (auth.CampoVazioOuNulo())
                             {
                                 return;
                             }
 
                             // The header value is expected to be Base64 text of an encrypted
                             // token, not a raw JWT.
-                            bool _tokenAutenticacaoValido = Base64.IsValid(_auth);
-                            if (_tokenAutenticacaoValido)
+                            bool tokenAutenticacaoValido = Base64.IsValid(auth);
+                            if (tokenAutenticacaoValido)
                             {
                                 try
                                 {
                                     // Decryption uses the same key that signs tokens. Any
                                     // exception is swallowed, so no token is set and the request
                                     // goes to the challenge handler.
-                                    string _token = _auth.DescriptografarToken(_variaveisAmbienteConfiguracaoDTO.DadosConfiguracaoTokenDTO.Chave);
-                                    if (_tokenServico.ValidarTokenAutenticacao(_token))
+                                    string token = auth.DescriptografarToken(variaveisAmbienteConfiguracaoDTO.DadosConfiguracaoTokenDTO.Chave);
+                                    if (tokenServico.ValidarTokenAutenticacao(token))
                                     {
                                         // This is set only when ITokenServico accepts the token;
                                         // otherwise the default header parsing still applies to
                                         // the raw value.
-                                        context.Token = _token;
+                                        context.Token = token;
                                     }
                                 }
                                 catch
@@ -191,16 +191,16 @@ public static class ContainerSwagger
 
                         // Services are resolved per request from RequestServices, because these
                         // handlers are built once at startup.
-                        ILogHistoricoDadosServico _logHistoricoDadosServico = context.HttpContext.RequestServices.GetRequiredService<ILogHistoricoDadosServico>();
+                        ILogHistoricoDadosServico logHistoricoDadosServico = context.HttpContext.RequestServices.GetRequiredService<ILogHistoricoDadosServico>();
 
                         DadosContextoRespostaDTO dadosContextoResposta_401 = new(false, EnumHttpStatusCodigo.CODIGO_401);
                         DadosContextoRespostaDTO dadosContextoResposta_511 = new(false, EnumHttpStatusCodigo.CODIGO_511);
 
-                        LogHistoricoDados LogHistoricoDados = new()
+                        LogHistoricoDados logHistoricoDados = new()
                         {
                             IpUsuario = context.HttpContext.Connection.RemoteIpAddress?.ToString(),
                             Acao = EnumAcoes.SISTEMA.ObterDescricaoEnum(),
-                            Descricao = _logHistoricoDadosServico.ObterAcaoSistema(EnumAcoes.SISTEMA, "O token fornecido para validação está incorreto ou expirado"),
+                            Descricao = logHistoricoDadosServico.ObterAcaoSistema(EnumAcoes.SISTEMA, "O token fornecido para validação está incorreto ou expirado"),
                             ComponenteAfetado = "USERSTOKEN",
                             Parametros = JsonSerializer.Serialize(new { ExceçãoOcorrida = 0 }, MetodosGeral.ObterConfiguracaoJson()),
                             DataCriacao = MetodosGeral.ObterDataHoraAtual()
@@ -210,7 +210,7 @@ public static class ContainerSwagger
                         // the same log entry.
                         if (context.Error == "invalid_token" || context.Error == "missing_token")
                         {
-                            await _logHistoricoDadosServico.GravarLog(LogHistoricoDados);
+                            await logHistoricoDadosServico.GravarLog(logHistoricoDados);
                             context.Response.StatusCode = (int)dadosContextoResposta_511.HttpStatusCodigo;
                             context.Response.ContentType = dadosContextoResposta_511.ContentType;
                             await context.Response.WriteAsJsonAsync(dadosContextoResposta_511.DadosRespostaDTO);
@@ -219,7 +219,7 @@ public static class ContainerSwagger
                             return;
                         }
 
-                        await _logHistoricoDadosServico.GravarLog(LogHistoricoDados);
+                        await logHistoricoDadosServico.GravarLog(logHistoricoDados);
                         context.Response.StatusCode = (int)dadosContextoResposta_401.HttpStatusCodigo;
                         context.Response.ContentType = dadosContextoResposta_401.ContentType;
                         await context.Response.WriteAsJsonAsync(dadosContextoResposta_401.DadosRespostaDTO);

@@ -9,7 +9,7 @@ public interface IEcUsersRepositorio<TEntity> where TEntity : class
 {
     public Task ExecutarQuery(string sqlQuery);
     public Task ExecutarQuery(string sqlQuery, DynamicParameters parameters);
-    public Task ExecutarStoredProcedure(string sqlQuery, DynamicParameters parameters);
+    public Task ExecutarStoredProcedure(string nomeProcedure, DynamicParameters parameters);
 
     /// <summary>
     /// Overload without parameters; any values are part of the SQL text itself.

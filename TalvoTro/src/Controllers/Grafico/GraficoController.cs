@@ -76,8 +76,8 @@ namespace TalvoTro.Controllers.Grafico {
             }
 
             // Valida os parâmetros do gráfico
-            var ValidarVigencia = iGraficoServico.ValidarParametrosGrafico(dadosGraficoIdLpRequisicao);
-            if (!ValidarVigencia) {
+            var parametrosGraficoValidos = iGraficoServico.ValidarParametrosGrafico(dadosGraficoIdLpRequisicao);
+            if (!parametrosGraficoValidos) {
                 return EnumHttpStatusCodigo.CODIGO_412;
             }
 

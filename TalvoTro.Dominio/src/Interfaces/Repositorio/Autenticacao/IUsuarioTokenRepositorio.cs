@@ -9,5 +9,5 @@ namespace TalvoTro.Dominio.Interfaces.Repositorio.Autenticacao;
 public interface IUsuarioTokenRepositorio
 {
     public Task GravarAtualizarTokenAutenticacao(string nomeProcedure, DynamicParameters parametros);
-    public Task<UsuariosToken> ObterTokenAutenticacaoPorChaveComposta(string sqlQuery, DynamicParameters parametros);
+    public Task<UsuariosToken> ObterTokenAutenticacaoPorChaveComposta(string nomeProcedure, DynamicParameters parametros);
 }

@@ -8,5 +8,5 @@ namespace TalvoTro.Dominio.Interfaces.Repositorio.Graficos;
 /// </summary>
 public interface IGraficoAtivoRepositorio
 {
-    public Task<AtivoDados> ObterDadosPermissaoPorCodigo(string query, DynamicParameters parametros);
+    public Task<AtivoDados> ObterDadosPermissaoPorCodigo(string nomeProcedure, DynamicParameters parametros);
 }

@@ -7,5 +7,5 @@ namespace TalvoTro.Dominio.Interfaces.Repositorio.LogDados;
 /// </summary>
 public interface ILogHistoricoDadosRepositorio
 {
-    public Task GravarLog(string sqlQuery, DynamicParameters parametros);
+    public Task GravarLog(string nomeProcedure, DynamicParameters parametros);
 }
