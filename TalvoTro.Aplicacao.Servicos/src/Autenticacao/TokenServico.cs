@@ -151,8 +151,7 @@ namespace TalvoTro.Aplicacao.Servicos.Autenticacao
             {
                 // ValidateToken throws on a bad signature or an expired token instead of returning
                 // false, so callers must catch; false is returned only for empty input.
-                ClaimsIdentity verificarSeValido = tokenHandler.ValidateToken(token, tokenValidacao, out SecurityToken tokenSeguro).Identity as ClaimsIdentity;
-                return verificarSeValido is ClaimsIdentity;
+                return tokenHandler.ValidateToken(token, tokenValidacao, out _).Identity is ClaimsIdentity;
             }
         }
 

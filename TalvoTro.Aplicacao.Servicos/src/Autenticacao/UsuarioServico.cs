@@ -142,7 +142,7 @@ namespace TalvoTro.Aplicacao.Servicos.Autenticacao
 
                 return null;
             }
-            catch(Exception ex)
+            catch(Exception)
             {
                 RegistrarNotificacao(MetodosEnum.ObterDescricaoEnum(EnumHttpStatusCodigo.CODIGO_500));
                 return null;

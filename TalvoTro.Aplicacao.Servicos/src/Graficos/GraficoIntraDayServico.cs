@@ -1,3 +1,4 @@
+using TalvoTro.Dominio.Constantes;
 using TalvoTro.Dominio.DTO.Graficos;
 using TalvoTro.Dominio.DTO.VariaveisAmbiente;
 using TalvoTro.Dominio.Enums;
@@ -36,15 +37,15 @@ namespace TalvoTro.Aplicacao.Servicos.Graficos
         {
             bool ehValidoPeriodo = false;
             // A non-numeric Periodo such as "D" leaves the period invalid instead of throwing.
-            if (int.TryParse(dadosGraficoIdLpRequisicao.Periodo, out int x))
+            if (int.TryParse(dadosGraficoIdLpRequisicao.Periodo, out int periodo))
             {
                
-                ehValidoPeriodo = int.Parse(dadosGraficoIdLpRequisicao.Periodo) >= 1 && int.Parse(dadosGraficoIdLpRequisicao.Periodo) <= 1440;
+                ehValidoPeriodo = periodo >= ConstantesGrafico.GRAFICO_MIN_PERIODO_MINUTOS && periodo <= ConstantesGrafico.GRAFICO_MAX_PERIODO_MINUTOS;
             }
 
             // A null NumBarras makes both comparisons false, so the request is rejected.
             bool ehValidoProvento = new string[] { "A", "GD", "VN" }.Any(valor => valor == dadosGraficoIdLpRequisicao.Provento)
-                                && dadosGraficoIdLpRequisicao.NumBarras >= 1 && dadosGraficoIdLpRequisicao.NumBarras <= 50000;
+                                && dadosGraficoIdLpRequisicao.NumBarras >= ConstantesGrafico.GRAFICO_MIN_NUMBARRAS && dadosGraficoIdLpRequisicao.NumBarras <= 50000;
 
             bool ehValidoIndexacao = dadosGraficoIdLpRequisicao.Indexacaotipo is null
                                 || new int[] { 0, 1, 2, 3 }.Any(valor => valor == dadosGraficoIdLpRequisicao.Indexacaotipo.Value);
@@ -105,9 +106,9 @@ namespace TalvoTro.Aplicacao.Servicos.Graficos
                 // data already read is discarded and the error path runs.
                 await GravarLogSucesso(dadosGraficoIdLpRequisicao, "SP_EVLENOR_INTRADAY_v2");
 
-                return dadosGraficoIDRetornoDTO!;
+                return dadosGraficoIDRetornoDTO;
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 RegistrarNotificacao(MetodosEnum.ObterDescricaoEnum(EnumHttpStatusCodigo.CODIGO_400));
                 await GravarLogErro(dadosGraficoIdLpRequisicao, "SP_EVLENOR_INTRADAY_v2");

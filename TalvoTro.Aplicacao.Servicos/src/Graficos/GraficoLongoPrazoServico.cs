@@ -1,3 +1,4 @@
+using TalvoTro.Dominio.Constantes;
 using TalvoTro.Dominio.DTO.Graficos;
 using TalvoTro.Dominio.DTO.VariaveisAmbiente;
 using TalvoTro.Dominio.Enums;
@@ -36,7 +37,7 @@ namespace TalvoTro.Aplicacao.Servicos.Graficos
             bool ehValidoPeriodo = new string[] { "D", "S", "M" }.Any(valor => valor == dadosGraficoIdLpRequisicao.Periodo);
 
             bool ehValidoProvento = new string[] { "A", "GD", "VN" }.Any(valor => valor == dadosGraficoIdLpRequisicao.Provento)
-                                && dadosGraficoIdLpRequisicao.NumBarras >= 1 && dadosGraficoIdLpRequisicao.NumBarras <= 50000;
+                                && dadosGraficoIdLpRequisicao.NumBarras >= ConstantesGrafico.GRAFICO_MIN_NUMBARRAS && dadosGraficoIdLpRequisicao.NumBarras <= 50000;
 
             // Type 0 is not in this set; it is accepted only through the branch below, which still
             // requires a valid period, provento and bar count.
@@ -83,9 +84,9 @@ namespace TalvoTro.Aplicacao.Servicos.Graficos
                 dadosGraficoRetorno = await _iGraficoLongoPrazoRepositorio.ObterDadosGraficoLongoPrazo("SP_EVLENOR_DIARIO_v2", dynamicParameters);
                 await GravarLogSucesso(dadosGraficoIdLpRequisicao, "SP_EVLENOR_DIARIO_v2");
 
-                return dadosGraficoRetorno!;
+                return dadosGraficoRetorno;
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 RegistrarNotificacao(MetodosEnum.ObterDescricaoEnum(EnumHttpStatusCodigo.CODIGO_400));
                 await GravarLogErro(dadosGraficoIdLpRequisicao, "SP_EVLENOR_DIARIO_v2");

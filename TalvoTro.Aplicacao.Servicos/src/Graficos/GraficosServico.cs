@@ -27,7 +27,6 @@ namespace TalvoTro.Aplicacao.Servicos.Graficos
 
         protected readonly IHttpContextAccessor _iHttpContextAccessor;
         protected readonly ILogHistoricoDadosServico _iLogHistoricoDadosServico;
-        protected readonly INotificacaoServico _iNotificacaoServico;
         protected readonly IGraficoAtivoRepositorio _iGraficoAtivoRepositorio;
 
         public GraficosServico(VariaveisAmbienteConfiguracaoDTO variaveisAmbienteConfiguracaoDTO,
@@ -82,7 +81,7 @@ namespace TalvoTro.Aplicacao.Servicos.Graficos
                     // range.
                     if (permissoesUsuarioLogado.IndexOf(',') != -1)
                     {
-                        foreach (var permissao in permissoesUsuarioLogado?.Split(',')?.ToArray())
+                        foreach (var permissao in permissoesUsuarioLogado.Split(','))
                         {
                             // short.Parse accepts the leading space left after splitting on ", ".
                             // A part without ':' or with a non-numeric value throws, and nothing

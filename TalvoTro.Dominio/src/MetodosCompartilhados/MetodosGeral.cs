@@ -14,8 +14,7 @@ namespace TalvoTro.Dominio.MetodosCompartilhados
         {
             // Throws FormatException when the input is not valid Base64.
             byte[] bytes = Convert.FromBase64String(inputBase64);
-            string result = System.Text.Encoding.UTF8.GetString(bytes);
-            return result;
+            return System.Text.Encoding.UTF8.GetString(bytes);
         }
         
         // Obter DateTime personalizado
@@ -72,7 +71,7 @@ namespace TalvoTro.Dominio.MetodosCompartilhados
             // time minus 24 hours, not midnight.
             dataHoraUtc = dataHoraUtc.AddDays(-1);
             // Marked Utc, like the parsed branch.
-            return DateTime.SpecifyKind(TimeZoneInfo.ConvertTimeFromUtc(dataHoraUtc.ToUniversalTime(), brasilTimeZone), DateTimeKind.Utc);
+            return DateTime.SpecifyKind(TimeZoneInfo.ConvertTimeFromUtc(dataHoraUtc, brasilTimeZone), DateTimeKind.Utc);
         }
         
         // Obter o valor para armazenar no integer
@@ -98,7 +97,7 @@ namespace TalvoTro.Dominio.MetodosCompartilhados
             DateTime dataHoraUtc = DateTime.UtcNow;
         
             // Obter a data e hora correta para o ambiente informado (BRASIL)
-            return TimeZoneInfo.ConvertTimeFromUtc(dataHoraUtc.ToUniversalTime(), brasilTimeZone);
+            return TimeZoneInfo.ConvertTimeFromUtc(dataHoraUtc, brasilTimeZone);
         }
         
         // Obter configurações para trabalhar com arquivo Json
@@ -125,7 +124,7 @@ namespace TalvoTro.Dominio.MetodosCompartilhados
             GCHandle handle = GCHandle.Alloc(data, GCHandleType.Pinned);
             try
             {
-                return (T)Marshal.PtrToStructure(handle.AddrOfPinnedObject(), typeof(T));
+                return Marshal.PtrToStructure<T>(handle.AddrOfPinnedObject());
             }
             finally
             {

@@ -76,7 +76,7 @@ public static class ContainerPersistencia
             // The origins are split on commas with no trimming, so "a, b" keeps the leading space
             // in " b".
             opt.ArrQuararaCORS = dataEnvironment["Quarara_cors"].Split(",");
-            opt.DadosConfiguracaoTokenDTO = JsonSerializer.Deserialize<DadosConfiguracaoTokenDTO>(dataEnvironment["Quarara_token"])!;
+            opt.DadosConfiguracaoTokenDTO = JsonSerializer.Deserialize<DadosConfiguracaoTokenDTO>(dataEnvironment["Quarara_token"]);
             opt.Integrador = dataEnvironment["Quarara_integrador"];
             // A non-numeric value falls back to 180; a missing key still throws at the indexing.
             opt.LimiteTempoConexaoBancoDados = int.TryParse(dataEnvironment["Quarara_limiteTempoConexaoBancoDados"], out var limite) ? limite : 180;

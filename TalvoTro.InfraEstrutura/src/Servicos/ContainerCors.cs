@@ -16,7 +16,7 @@ public static class ContainerCors
     {
         // The origin list is read from configuration once, at registration, so a change to it
         // takes effect only after a restart.
-        string[] origins = configuration.ObterVarAmbienteParaArrString<string[]>("APIQuarara_Settings:corsSettings");
+        string[] origins = configuration.ObterVarAmbienteParaArrString("APIQuarara_Settings:corsSettings");
         services.AddCors(options =>
             options.AddPolicy("QuararaCORS",
             builder =>

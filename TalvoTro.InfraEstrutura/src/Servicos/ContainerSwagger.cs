@@ -91,7 +91,7 @@ public static class ContainerSwagger
     {
         // This reads "Quarara_token" directly from the environment before DI exists; a missing or
         // malformed value fails here at startup.
-        DadosConfiguracaoTokenDTO jwtConfig = JsonSerializer.Deserialize<DadosConfiguracaoTokenDTO>(VariaveisAmbienteConfiguracaoExtensao.ObterVarAmbiente("Quarara_token"))!;
+        DadosConfiguracaoTokenDTO jwtConfig = JsonSerializer.Deserialize<DadosConfiguracaoTokenDTO>(VariaveisAmbienteConfiguracaoExtensao.ObterVarAmbiente("Quarara_token"));
 
         services.AddAuthentication(x =>
         {
@@ -138,15 +138,12 @@ public static class ContainerSwagger
 
                         if (context.Request.Headers.TryGetValue("Authorization", out StringValues authorization))
                         {
-                            DadosContextoRespostaDTO dadosContextoResposta_401 = new(false, EnumHttpStatusCodigo.CODIGO_401);
-                            DadosContextoRespostaDTO dadosContextoResposta_511 = new(false, EnumHttpStatusCodigo.CODIGO_511);
-
                             VariaveisAmbienteConfiguracaoDTO variaveisAmbienteConfiguracaoDTO = context.HttpContext.RequestServices.GetRequiredService<VariaveisAmbienteConfiguracaoDTO>();
                             ITokenServico tokenServico = context.HttpContext.RequestServices.GetRequiredService<ITokenServico>();
 
                             // Only the exact prefix "Bearer " is removed; any other casing or
                             // spacing stays in the value and is then decoded as-is.
-                            string auth = authorization!.ToString().SubstituirString("Bearer ", "");
+                            string auth = authorization.ToString().SubstituirString("Bearer ", "");
 
                             // Without a usable value no token is set, and the challenge handler
                             // answers the request.

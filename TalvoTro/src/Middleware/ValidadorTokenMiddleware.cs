@@ -27,7 +27,6 @@ namespace TalvoTro.Middleware {
 
             if (context.Request.Headers.TryGetValue("Authorization", out var authHeader)) {
                 var dadosContextoResposta_401 = new DadosContextoRespostaDTO(false, EnumHttpStatusCodigo.CODIGO_401);
-                var dadosContextoResposta_403 = new DadosContextoRespostaDTO(false, EnumHttpStatusCodigo.CODIGO_403);
                 var dadosContextoResposta_500 = new DadosContextoRespostaDTO(false, EnumHttpStatusCodigo.CODIGO_500);
 
                 var token = MetodosGeral.SubstituirString(authHeader.ToString(), "Bearer ", "");

@@ -1,3 +1,4 @@
+using TalvoTro.Dominio.Constantes;
 using System.ComponentModel;
 using System.ComponentModel.DataAnnotations;
 using static TalvoTro.Dominio.MetodosCompartilhados.MetodosGeral;
@@ -104,11 +105,11 @@ public record DadosGraficoRequisicaoDTO
         get => _numBarras;
         // Null or anything above 16000 becomes 16000, and an absent field keeps the initial 16000,
         // so the value read back is never null; zero and negatives pass through unchanged.
-        set => _numBarras = value is null || value > 16000
-                            ? 16000
+        set => _numBarras = value is null || value > ConstantesGrafico.GRAFICO_MAX_NUMBARRAS
+                            ? ConstantesGrafico.GRAFICO_MAX_NUMBARRAS
                             : value;
     }
-    private int? _numBarras = 16000;
+    private int? _numBarras = ConstantesGrafico.GRAFICO_MAX_NUMBARRAS;
 
 
     /// <summary>
@@ -156,7 +157,7 @@ public record DadosGraficoRequisicaoDTO
     {
         get => _indexacaotipo;
         // Null and values are stored as given, without normalisation.
-        set => _indexacaotipo = value ?? null;
+        set => _indexacaotipo = value;
     }
     private int? _indexacaotipo;
 }

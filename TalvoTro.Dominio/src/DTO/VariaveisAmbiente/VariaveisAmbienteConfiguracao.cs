@@ -125,7 +125,7 @@ namespace TalvoTro.Dominio.DTO.VariaveisAmbiente
                 return default;
 
             // Converter a String em um objeto derivado de TSource
-            return System.Text.Json.JsonSerializer.Deserialize<TSource>(varValue, (System.Text.Json.JsonSerializerOptions?)null);
+            return System.Text.Json.JsonSerializer.Deserialize<TSource>(varValue);
         }
 
         // Obter a variável de ambiente indicada na configuração e converter para JSON (Objeto)
@@ -139,11 +139,11 @@ namespace TalvoTro.Dominio.DTO.VariaveisAmbiente
                 return default;
 
             // Converter a String em um objeto derivado de TSource
-            return System.Text.Json.JsonSerializer.Deserialize<TSource>(varValue, (System.Text.Json.JsonSerializerOptions?)null);
+            return System.Text.Json.JsonSerializer.Deserialize<TSource>(varValue);
         }
 
         // Obter a variável de ambiente string e converter para Array de string
-        public static string[]? ObterVarAmbienteParaArrString<TSource>(string? varName)
+        public static string[]? ObterVarAmbienteParaArrString(string? varName)
         {
             // Split is on commas only, so spaces after commas stay in the items.
             string? varValue = Environment.GetEnvironmentVariable(varName) ?? string.Empty;
@@ -157,7 +157,7 @@ namespace TalvoTro.Dominio.DTO.VariaveisAmbiente
         }
 
         // Converter a variável de ambiente string e converter para Array de string
-        public static string[]? ObterVarAmbienteParaArrString<TSource>(this IConfiguration configuration, string? varName)
+        public static string[]? ObterVarAmbienteParaArrString(this IConfiguration configuration, string? varName)
         {
             // Obter o valor da variável de ambiente
             string? varValue = Environment.GetEnvironmentVariable(configuration[varName]) ?? string.Empty;
